@@ -6,7 +6,6 @@ namespace GalnoVio
     using Xwt;
 
     using EvaluationMetrics;
-    using EvaluationMetrics.API;
 
     /// <summary>
     /// The default entry point for the application.
