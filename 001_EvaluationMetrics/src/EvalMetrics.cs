@@ -188,12 +188,13 @@ namespace EvaluationMetrics
 
                 // Eleven-point interpolation: for recall levels 0, 0.1 ... 1.0, take the best
                 // precision among points whose recall is at least that level, or 0 if none reach
-                // it.
+                // it. The level is rounded to float like the recalls, so that a recall of exactly
+                // 0.7 or 0.9 reaches its level.
                 for (int i_recallRate = 0; i_recallRate <= 10; i_recallRate++)
                 {
                     var result =
                         recallList.Select((x, index) => new KeyValuePair<int, float>(index, x))
-                        .Where(x => x.Value >= (i_recallRate * 0.1));
+                        .Where(x => x.Value >= (float)(i_recallRate * 0.1));
                     sixElevenPoints[i_recallRate] = result.Count() == 0 ? 0.0f : result.Max(x => precisionList[x.Key]);
                 }
                 return sixElevenPoints;

@@ -113,6 +113,24 @@ namespace EvaluationMetrics.Tests
         }
 
         [Fact]
+        public void PRCurve_ReachesALevelThatARecallEqualsExactly()
+        {
+            // Seven of ten regions found at ranks 1 to 7: precision 1 up to recall 0.7, none after.
+            var regions = new EvalMetrics.GTFormat[10];
+            var results = new Dictionary<int, EvalMetrics.ResultInfo>();
+            for (int i = 0; i < regions.Length; i++)
+            {
+                regions[i] = new EvalMetrics.GTFormat(i, "d", new Rectangle(i * 20, 0, 10, 10), 1);
+            }
+            for (int rank = 1; rank <= 7; rank++)
+            {
+                results.Add(rank, new EvalMetrics.ResultInfo("d", regions[rank - 1].Rect, rank));
+            }
+
+            Assert.Equal(new[] { 1f, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0 }, new EvalMetrics(results, regions).PRCurve);
+        }
+
+        [Fact]
         public void CalcNCORS_ByHand()
         {
             EvalMetrics.overlappingThreshold = Threshold;
