@@ -264,13 +264,13 @@ namespace EvaluationMetrics
                     if (binary)
                     {
                         // Here rank is the enumeration position, not Position. Rank 1 counts fully
-                        // and later ranks are divided by the natural log, so rank 2 weighs about
-                        // 1.44 and rank 3 about 0.91.
-                        dcg += rank == 1 ? 1 : 1 / (float)Math.Log(rank);
+                        // and later ranks are divided by the base-2 log, so rank 2 also weighs 1
+                        // and rank 3 about 0.63.
+                        dcg += rank == 1 ? 1 : 1 / (float)Math.Log(rank, 2);
                     }
                     else
                     {
-                        dcg += rank == 1 ? relevanceScore[result.Key] : relevanceScore[result.Key] / (float)Math.Log(rank);
+                        dcg += rank == 1 ? relevanceScore[result.Key] : relevanceScore[result.Key] / (float)Math.Log(rank, 2);
                     }
                 }
                 rank++;
@@ -287,7 +287,7 @@ namespace EvaluationMetrics
             float dcgOpt = temp[0];
             for (int i = 1; i < temp.Length; i++)
             {
-                dcgOpt += temp[i] / (float)Math.Log(i + 1);
+                dcgOpt += temp[i] / (float)Math.Log(i + 1, 2);
             }
             return dcgOpt;
         }
@@ -296,10 +296,10 @@ namespace EvaluationMetrics
         {
             int nelem = this.nCorrectGT;
             float dcgOpt = 1.0f;
-            // The ideal ranking puts every region first: for 3 regions 1 + 1/ln 2 + 1/ln 3 ≈ 3.35.
+            // The ideal ranking puts every region first: for 3 regions 1 + 1/log2 2 + 1/log2 3 ≈ 2.63.
             for (int i = 2; i <= nelem; i++)
             {
-                dcgOpt += 1 / (float)Math.Log(i);
+                dcgOpt += 1 / (float)Math.Log(i, 2);
             }
             return dcgOpt;
         }
@@ -446,13 +446,13 @@ namespace EvaluationMetrics
             {
                 if (isCorrect[result.Key])
                 {
-                    // The rank weight falls from about 0.995 at index 0 to about 0.20 at index K.
+                    // The rank weight falls from about 0.995 at index 0 towards 0.20 at index K.
                     CORS += 1 - 0.8 * Math.Pow(Math.E , -5 * Math.Pow(Math.E , -10 * (numResult / (float)K)));
                 }
                 numResult++;
-                // numResult is already incremented here, so indices 0 to K are scored, K+1 results
-                // in all.
-                if (numResult > K)
+                // numResult is already incremented here, so indices 0 to K-1 are scored, the same
+                // K results that FindK counted the ideal hits among.
+                if (numResult >= K)
                 {
                     break;
                 }

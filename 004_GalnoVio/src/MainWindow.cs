@@ -425,6 +425,7 @@ namespace GalnoVio
             }
 
             myPlot.Model.Series.Add(ls);
+            myPlot.Model.InvalidatePlot(true);
         }
 
         private PlotView getPlotWidget()
@@ -589,6 +590,7 @@ namespace GalnoVio
                 catch
                 {
                     MessageDialog.ShowError(this, "Error reading from the XML file. It is not in right format!");
+                    this.qRelJ = null;
                     this.TextEntryGTLocation.BackgroundColor = Colors.OrangeRed;
                 }
                 finally
@@ -629,6 +631,7 @@ namespace GalnoVio
                 catch
                 {
                     MessageDialog.ShowError(this, "Error reading from the XML file. It is not in right format!");
+                    this.wsResults = null;
                     this.TextEntryResultsLocation.BackgroundColor = Colors.OrangeRed;
                 }
                 finally
@@ -682,6 +685,7 @@ namespace GalnoVio
                 catch
                 {
                     MessageDialog.ShowError(this, "Error reading from the XML file. It is not in right format!");
+                    this.wsResults = null;
                     this.TextEntryResultsLocation.BackgroundColor = Colors.OrangeRed;
                 }
                 finally

@@ -39,13 +39,15 @@ namespace EvaluationMetrics.Tests
             Assert.Equal(2f / 3, q1.P10, 4);
             Assert.Equal(2f / 3, q1.RPrecision, 4);
             Assert.Equal((1 + 2f / 3) / 3, q1.MAP, 4);
-            // (1 + 0.5/ln 3) / (1 + 1/ln 2 + 0.5/ln 3) and (1 + 1/ln 3) / (1 + 1/ln 2 + 1/ln 3)
-            Assert.Equal(0.50214, q1.NDCG, 4);
-            Assert.Equal(0.56972, q1.NDCGBinary, 4);
+            // (1 + 0.5/log2 3) / (1 + 1/log2 2 + 0.5/log2 3) and (1 + 1/log2 3) / (1 + 1/log2 2 + 1/log2 3)
+            Assert.Equal(0.56813, q1.NDCG, 4);
+            Assert.Equal(0.61992, q1.NDCGBinary, 4);
             Assert.Equal(new[] { 1f, 1, 1, 1, 2f / 3, 2f / 3, 2f / 3, 0, 0, 0, 0 }, q1.PRCurve);
 
-            // q2: its only region is found at rank 2.
+            // q2: its only region is found at rank 2, which weighs no more than rank 1.
             Assert.Equal(0.5f, evaluations["q2"].MAP, 4);
+            Assert.Equal(1f, evaluations["q2"].NDCG, 4);
+            Assert.Equal(1f, evaluations["q2"].NDCGBinary, 4);
             Assert.Equal(2, evaluations.Count);
         }
 
@@ -140,16 +142,23 @@ namespace EvaluationMetrics.Tests
                 new EvalMetrics.GTFormat(0, "d", new Rectangle(0, 0, 10, 10), 1),
                 new EvalMetrics.GTFormat(1, "d", new Rectangle(20, 0, 10, 10), 1)
             };
+            Func<Rectangle[], float> ncors = rects =>
+            {
+                var results = new Dictionary<int, EvalMetrics.ResultInfo>();
+                for (int rank = 1; rank <= rects.Length; rank++)
+                {
+                    results.Add(rank, new EvalMetrics.ResultInfo("d", rects[rank - 1], rank));
+                }
+                return new EvalMetrics(results, regions).calcNCORS();
+            };
+            var miss = new Rectangle(60, 0, 10, 10);
+
             // Hits at ranks 1 and 3 of 4 give K = 4 with two hits: the rank weights at indices 0
             // and 2 over those at 0 and 1, times the specificity 1/11 + 0.85 of a generality of 2/4.
-            var rects = new[] { new Rectangle(0, 0, 10, 10), new Rectangle(90, 0, 10, 10), new Rectangle(20, 0, 10, 10), new Rectangle(60, 0, 10, 10) };
-            var results = new Dictionary<int, EvalMetrics.ResultInfo>();
-            for (int rank = 1; rank <= rects.Length; rank++)
-            {
-                results.Add(rank, new EvalMetrics.ResultInfo("d", rects[rank - 1], rank));
-            }
-
-            Assert.Equal(0.78485, new EvalMetrics(results, regions).calcNCORS(), 4);
+            Assert.Equal(0.78485, ncors(new[] { regions[0].Rect, miss, regions[1].Rect, miss }), 4);
+            // Hits at ranks 1 and 5 give K = 4 with one hit; the hit at rank 5, past K, is not
+            // scored: 1 times the specificity 1/9.4 + 0.85 of a generality of 2/5.
+            Assert.Equal(0.95638, ncors(new[] { regions[0].Rect, miss, miss, miss, regions[1].Rect }), 4);
         }
     }
 }
