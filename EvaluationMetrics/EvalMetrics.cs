@@ -180,10 +180,10 @@ namespace EvaluationMetrics
                     }
                 }
 
-                var sixElevenPoints = new float[11];
+                var elevenPoints = new float[11];
                 if (recallList.Count == 0)
                 {
-                    return sixElevenPoints;
+                    return elevenPoints;
                 }
 
                 // Eleven-point interpolation: for recall levels 0, 0.1 ... 1.0, take the best
@@ -195,9 +195,9 @@ namespace EvaluationMetrics
                     var result =
                         recallList.Select((x, index) => new KeyValuePair<int, float>(index, x))
                         .Where(x => x.Value >= (float)(i_recallRate * 0.1));
-                    sixElevenPoints[i_recallRate] = result.Count() == 0 ? 0.0f : result.Max(x => precisionList[x.Key]);
+                    elevenPoints[i_recallRate] = result.Count() == 0 ? 0.0f : result.Max(x => precisionList[x.Key]);
                 }
-                return sixElevenPoints;
+                return elevenPoints;
             }
         }
 
@@ -280,14 +280,14 @@ namespace EvaluationMetrics
 
         private float CalculateOptimalDcg()
         {
-            float[] temp = GTInfo.Where(x => x.SimilarityScore > 0).Select(x => x.SimilarityScore).OrderByDescending(x => x).Select(x => x).ToArray();
+            float[] scores = GTInfo.Where(x => x.SimilarityScore > 0).Select(x => x.SimilarityScore).OrderByDescending(x => x).Select(x => x).ToArray();
 
             // Throws when no ground-truth entry has a score above 0, since the array is then
             // empty. Entry i sits at rank i+1, matching the discount in CalculateDcg.
-            float dcgOpt = temp[0];
-            for (int i = 1; i < temp.Length; i++)
+            float dcgOpt = scores[0];
+            for (int i = 1; i < scores.Length; i++)
             {
-                dcgOpt += temp[i] / (float)Math.Log(i + 1, 2);
+                dcgOpt += scores[i] / (float)Math.Log(i + 1, 2);
             }
             return dcgOpt;
         }
@@ -304,7 +304,7 @@ namespace EvaluationMetrics
             return dcgOpt;
         }
 
-        private float isOverlapping(Rectangle GTrect, Rectangle rect)
+        private float getOverlappingScore(Rectangle GTrect, Rectangle rect)
         {
             float overlappingScore = 0.0f;
             Rectangle intersectResult = Rectangle.Intersect(GTrect, rect);
@@ -354,7 +354,7 @@ namespace EvaluationMetrics
                     if (result.Value.docKey == infoGT.DocumentName)
                     {
                         // find the overlapping to find the level correctness
-                        float overlappingScore = this.isOverlapping(infoGT.Rect, result.Value.rect);
+                        float overlappingScore = this.getOverlappingScore(infoGT.Rect, result.Value.rect);
                         overlappingScore = getWeightOverlapping(overlappingScore);
                         if (overlappingScore > 0.0f) // I found the piece of data that should be correct
                         {
@@ -382,7 +382,7 @@ namespace EvaluationMetrics
                 {
                     if (result.Value.docKey == infoGT.DocumentName)
                     {
-                        if (isOverlapping(infoGT.Rect, result.Value.rect) > thr)
+                        if (getOverlappingScore(infoGT.Rect, result.Value.rect) > thr)
                         {
                             isCorrect[result.Key] = true;
                         }
@@ -411,7 +411,7 @@ namespace EvaluationMetrics
                 {
                     if (result.Value.docKey == infoGT.DocumentName)
                     {
-                        if (isOverlapping(infoGT.Rect, result.Value.rect) > thr && isUsed[infoGT.Id] == false)
+                        if (getOverlappingScore(infoGT.Rect, result.Value.rect) > thr && isUsed[infoGT.Id] == false)
                         {
                             isCorrect[result.Key] = true;
                             relevanceScore[result.Key] = infoGT.SimilarityScore;
@@ -480,8 +480,8 @@ namespace EvaluationMetrics
             int numResult = 1;
             foreach (var result in RDic)
             {
-                int temp;
-                float Generality = getGenerality(numResult, out temp);
+                int numberGT;
+                float Generality = getGenerality(numResult, out numberGT);
                 float diff = Math.Abs(targetGenerality - Generality);
                 // On ties the later, larger cut-off wins.
                 if (diff < bestMin || (diff == bestMin && bestK < numResult))
@@ -489,7 +489,7 @@ namespace EvaluationMetrics
                     bestK = numResult;
                     bestMin = diff;
                     newGenerality = Generality;
-                    newNumberGT = temp;
+                    newNumberGT = numberGT;
                 }
                 numResult++;
                 // Stops after the first cut-off whose precision is 0.01 or less; with no results
@@ -504,7 +504,7 @@ namespace EvaluationMetrics
 
         private float getGenerality(int numResult, out int newNumberGT)
         {
-            int temp = 1;
+            int position = 1;
             newNumberGT = 0;
             foreach (var result in RDic)
             {
@@ -512,10 +512,10 @@ namespace EvaluationMetrics
                 {
                     newNumberGT++;
                 }
-                temp++;
+                position++;
                 // Counts correct results among the first numResult entries, so this is precision
                 // at that cut-off; past the end of the results the divisor is still numResult.
-                if (temp > numResult)
+                if (position > numResult)
                 {
                     break;
                 }

@@ -355,17 +355,17 @@ namespace GalnoVio
             row1.PackStart(new Label { Text = "NDCG:", MarginLeft = 35, MinWidth = 100, HorizontalPlacement = WidgetPlacement.Start }, false, false);
             row1.PackStart(TextEntryNDCG, true, true);
 
-            HBox row2Paks = new HBox { ExpandHorizontal = true };
+            HBox row2 = new HBox { ExpandHorizontal = true };
 
-            row2Paks.PackStart(new Label { Text = "P10:", MinWidth = 30 }, false, false);
-            row2Paks.PackStart(TextEntryP10, true, true);
-            row2Paks.PackStart(new Label { Text = "R-Precision:", MarginLeft = 35, MinWidth = 90, HorizontalPlacement = WidgetPlacement.Start }, false, false);
-            row2Paks.PackStart(TextEntryRP, true, true);
-            row2Paks.PackStart(new Label { Text = "NDCG (Binary):", MarginLeft = 35, MinWidth = 100 }, false, false);
-            row2Paks.PackStart(TextEntryNDCGBinary, true, true);
+            row2.PackStart(new Label { Text = "P10:", MinWidth = 30 }, false, false);
+            row2.PackStart(TextEntryP10, true, true);
+            row2.PackStart(new Label { Text = "R-Precision:", MarginLeft = 35, MinWidth = 90, HorizontalPlacement = WidgetPlacement.Start }, false, false);
+            row2.PackStart(TextEntryRP, true, true);
+            row2.PackStart(new Label { Text = "NDCG (Binary):", MarginLeft = 35, MinWidth = 100 }, false, false);
+            row2.PackStart(TextEntryNDCGBinary, true, true);
 
             BoxEvalMetrics.PackStart(row1, false, false);
-            BoxEvalMetrics.PackStart(row2Paks, false, false);
+            BoxEvalMetrics.PackStart(row2, false, false);
 
             BoxEvalMetrics.PackStart(this.getPlotWidget(), true, true);            
 
