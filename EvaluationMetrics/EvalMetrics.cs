@@ -280,7 +280,7 @@ namespace EvaluationMetrics
 
         private float CalculateOptimalDcg()
         {
-            float[] scores = GTInfo.Where(x => x.SimilarityScore > 0).Select(x => x.SimilarityScore).OrderByDescending(x => x).Select(x => x).ToArray();
+            float[] scores = GTInfo.Where(x => x.SimilarityScore > 0).Select(x => x.SimilarityScore).OrderByDescending(x => x).ToArray();
 
             // Throws when no ground-truth entry has a score above 0, since the array is then
             // empty. Entry i sits at rank i+1, matching the discount in CalculateDcg.
@@ -294,10 +294,9 @@ namespace EvaluationMetrics
 
         private float CalculateBinaryOptimalDcg()
         {
-            int nelem = this.nCorrectGT;
             float dcgOpt = 1.0f;
             // The ideal ranking puts every region first: for 3 regions 1 + 1/log2 2 + 1/log2 3 ≈ 2.63.
-            for (int i = 2; i <= nelem; i++)
+            for (int i = 2; i <= this.nCorrectGT; i++)
             {
                 dcgOpt += 1 / (float)Math.Log(i, 2);
             }
@@ -429,7 +428,7 @@ namespace EvaluationMetrics
             float newGenerality;
             int newCorrect;
             // Generality here is ground-truth regions per returned result.
-            float realGenerality = (float)this.nCorrectGT / (float)RDic.Count();
+            float realGenerality = (float)this.nCorrectGT / RDic.Count();
             int K = FindK(observableGenerality, out newGenerality, out newCorrect);
 
             // The weight shrinks as the true generality grows: about 1.18 at 0, 0.99 at 0.25 and
@@ -520,7 +519,7 @@ namespace EvaluationMetrics
                     break;
                 }
             }
-            return (float)newNumberGT / (float)numResult;
+            return (float)newNumberGT / numResult;
         }
     }
 }

@@ -402,7 +402,7 @@ namespace GalnoVio
 
             LineSeries ls = new LineSeries
             {                
-                Color = (OxyColors.Black),
+                Color = OxyColors.Black,
                 MarkerFill = OxyColors.Gray,
                 MarkerSize = 2,
                 MarkerStroke = OxyColors.Gray,
@@ -417,11 +417,11 @@ namespace GalnoVio
 
             foreach (double p in series)
             {
-                ls.Points.Add(new DataPoint((i), p));
+                ls.Points.Add(new DataPoint(i, p));
                 // Accumulating in float drifts slightly from exact tenths, for example the
                 // eleventh point sits near 1.0000001 rather than exactly 1; the drift is far below
                 // what the plot can show.
-                i += (float)0.1;
+                i += 0.1f;
             }
 
             myPlot.Model.Series.Add(ls);
@@ -444,7 +444,6 @@ namespace GalnoVio
             PlotModel myModel = new PlotModel { Title = "Precision - Recall Curve" };
             myModel.TitleFontSize = 14;
             myModel.LegendSymbolLength = 24;
-            myModel.Title = "Precision - Recall Curve";
             myModel.PlotAreaBorderThickness = new OxyThickness(0);
             myModel.Background = OxyColors.White;
             myModel.PlotAreaBackground = OxyColors.White;
