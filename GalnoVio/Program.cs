@@ -1,7 +1,6 @@
 namespace GalnoVio
 {
     using System;
-    using System.Dynamic;
 
     using Xwt;
 
@@ -137,8 +136,8 @@ namespace GalnoVio
             // combo boxes to a fixed 35-pixel minimum height.
             if (Program.HeightComboBox > 0)
                 overlappingMethodComboBox.MinHeight = 35;
-            overlappingMethodComboBox.Items.Add((int)0, "Intersection Over Union");
-            overlappingMethodComboBox.Items.Add((int)1, "Intersection Over Area");
+            overlappingMethodComboBox.Items.Add((int)EvalMetrics.OverlappingMethodType.IntersectionOverUnion, "Intersection Over Union");
+            overlappingMethodComboBox.Items.Add((int)EvalMetrics.OverlappingMethodType.IntersectionOverArea, "Intersection Over Area");
             // The persisted int is matched against the item keys added above, 0 or 1. A stored
             // value outside that range leaves no item selected.
             overlappingMethodComboBox.SelectedItem = Properties.Settings.Default.OverlappingMethod;
@@ -190,8 +189,8 @@ namespace GalnoVio
             };
             if (Program.HeightComboBox > 0)
                 copyToClipboardComboBox.MinHeight = 35;
-            copyToClipboardComboBox.Items.Add((int)0, "All Values");
-            copyToClipboardComboBox.Items.Add((int)1, "Average Values Only");
+            copyToClipboardComboBox.Items.Add(0, "All Values");
+            copyToClipboardComboBox.Items.Add(1, "Average Values Only");
             // The keys 0 and 1 must stay in step with the CopyClipboardMode values that are read
             // when copying. The default of 1 selects average values only.
             copyToClipboardComboBox.SelectedItem = Properties.Settings.Default.CopyClipboardMode;
